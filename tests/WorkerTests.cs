@@ -3,7 +3,6 @@ using System.Collections.Concurrent;
 using System.ComponentModel;
 using System.Threading;
 using System.Threading.Tasks;
-using Welderel.Async;
 using Xunit;
 
 namespace Welderel.Async.Tests
