@@ -26,6 +26,7 @@ namespace Welderel.Async.Tests
 			Worker worker = new Worker();
 			worker.Work += handler;
 			worker.Start();
+			worker.Start();	// a second Start while running starts no second thread
 			Assert.True(WaitFor(() => names.Count>0));
 			worker.Stop();
 			int seen = names.Count;

@@ -37,7 +37,7 @@ namespace Welderel.Async
 		//------------------------------------------------------
 		public void Start()
 		{
-			if (workerThread==null  || (workerThread!=null && workerThread.ThreadState!=ThreadState.Unstarted))
+			if (workerThread==null  || (workerThread!=null && !workerThread.IsAlive))
 			{
 				workerThread = new Thread(new ThreadStart(this.DummyWork));
 				workerThread.Name="Worker thread";
