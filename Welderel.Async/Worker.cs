@@ -37,7 +37,7 @@ namespace Welderel.Async
 		//------------------------------------------------------
 		public void Start()
 		{
-			if (workerThread==null  || (workerThread!=null && !workerThread.IsAlive))
+			if (workerThread==null || !workerThread.IsAlive)
 			{
 				workerThread = new Thread(new ThreadStart(this.DummyWork));
 				workerThread.Name="Worker thread";
@@ -54,7 +54,7 @@ namespace Welderel.Async
 		{
 			if (workDone!=null)
 			{
-				SyncInvoke(workDone,this,new EventArgs());
+				SyncInvoke(workDone,this,e);
 			}
 		}
 		public void DummyWork()
